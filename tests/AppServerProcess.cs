@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace KNmRnenoBD.Tests
+{
+    /// <summary>
+    /// Runs the stand-in application server as its own process, as the README starts it,
+    /// serving the providers "Clientes" and "Pedidos", and keeps the lines it prints.
+    /// </summary>
+    public class AppServerProcess : IDisposable
+    {
+        public readonly string Port;
+        public readonly List<string> Lines = new List<string>();
+        private Process process;
+
+        public AppServerProcess()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            Port = ((IPEndPoint)free.LocalEndpoint).Port.ToString();
+            free.Stop();
+            Start();
+        }
+
+        public void Start()
+        {
+            process = new Process();
+            process.StartInfo = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppServer.exe") + "\" " + Port + " Clientes Pedidos")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            ManualResetEvent listening = new ManualResetEvent(false);
+            process.OutputDataReceived += (sender, e) =>
+            {
+                lock (Lines)
+                {
+                    if (e.Data != null) Lines.Add(e.Data);
+                }
+                listening.Set();
+            };
+            process.Start();
+            process.BeginOutputReadLine();
+            Assert.True(listening.WaitOne(30000), "the stand-in server did not start");
+        }
+
+        public string Printed()
+        {
+            lock (Lines)
+            {
+                return string.Join("\n", Lines);
+            }
+        }
+
+        public void Dispose()
+        {
+            process.Kill();
+            process.WaitForExit();
+        }
+    }
+
+    [CollectionDefinition("AppServer")]
+    public class AppServerCollection : ICollectionFixture<AppServerProcess>
+    {
+    }
+}
