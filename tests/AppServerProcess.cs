@@ -50,18 +50,29 @@ namespace KNmRnenoBD.Tests
             Assert.True(listening.WaitOne(30000), "the stand-in server did not start");
         }
 
-        public string Printed()
+        /// <summary>Waits up to ten seconds for a printed line that holds the text.</summary>
+        public bool Printed(string text)
         {
-            lock (Lines)
+            for (int i = 0; i < 100; i++)
             {
-                return string.Join("\n", Lines);
+                lock (Lines)
+                {
+                    if (Lines.Exists(line => line.Contains(text))) return true;
+                }
+                Thread.Sleep(100);
             }
+            return false;
+        }
+
+        public void Kill()
+        {
+            if (!process.HasExited) process.Kill();
+            process.WaitForExit();
         }
 
         public void Dispose()
         {
-            process.Kill();
-            process.WaitForExit();
+            Kill();
         }
     }
 

@@ -15,9 +15,14 @@ namespace AppServer
         public static string[] Providers;
         private string user;
 
+        private static string Text(object value)
+        {
+            return value == null ? "null" : value is object[] ? "{" + string.Join(",", ((object[])value).Select(Text)) + "}" : Convert.ToString(value);
+        }
+
         private static void Print(string operation, params object[] inputs)
         {
-            Console.WriteLine(operation + " " + string.Join(" ", inputs.Select(i => i is object[] ? "{" + string.Join(",", (object[])i) + "}" : Convert.ToString(i))));
+            Console.WriteLine(operation + " " + string.Join(" ", inputs.Select(Text)));
         }
 
         private void Check(string operation, params object[] inputs)
@@ -29,7 +34,7 @@ namespace AppServer
             }
         }
 
-        private void Check(string operation, string ProviderName, params object[] inputs)
+        private void CheckProvider(string operation, string ProviderName, params object[] inputs)
         {
             Check(operation, new object[] { ProviderName }.Concat(inputs).ToArray());
             if (!Providers.Contains(ProviderName))
@@ -40,7 +45,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Print("ProgramLogin", pDataIN);
+            Print("ProgramLogin", (object)pDataIN);
             string name = Convert.ToString(pDataIN[0]);
             if (name == "")
             {
@@ -62,8 +67,8 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
-            Check("AS_GetRecords", ProviderName, Count, Options, CommandText, Params);
-            string records = ProviderName + "|" + CommandText + "|" + string.Join("|", Params);
+            CheckProvider("AS_GetRecords", ProviderName, Count, Options, CommandText, Params);
+            string records = string.Join("|", new object[] { ProviderName, CommandText }.Concat(Params).Select(Text));
             RecsOut = Count;
             Params = new object[] { Params.Length };
             return records;
@@ -71,45 +76,45 @@ namespace AppServer
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            Check("AS_ApplyUpdates", ProviderName, Delta, MaxErrors);
+            CheckProvider("AS_ApplyUpdates", ProviderName, Delta, MaxErrors);
             ErrorCount = 0;
             return null;
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
-            Check("AS_GetParams", ProviderName);
+            CheckProvider("AS_GetParams", ProviderName);
             return ProviderName;
         }
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Check("AS_DataRequest", ProviderName, Data);
+            CheckProvider("AS_DataRequest", ProviderName, (object)Data);
             return Data.Length;
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
-            Check("AS_RowRequest", ProviderName, Row, RequestType);
+            CheckProvider("AS_RowRequest", ProviderName, Row, RequestType);
             return Row;
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
-            Check("AS_Execute", ProviderName, CommandText, Params);
+            CheckProvider("AS_Execute", ProviderName, CommandText, Params);
             Params = CommandText;
         }
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Check("Generic", pDataIN);
+            Check("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Check("EjecutarSQL", pDataIN);
+            Check("EjecutarSQL", (object)pDataIN);
             pDataOUT = pDataIN;
             pStError = "";
             return pDataIN.Length;
@@ -117,7 +122,7 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Check("GenerarRMT", pDataIN);
+            Check("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
@@ -140,7 +145,7 @@ namespace AppServer
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Check("AsignaEmpresa", pDataIN);
+            Check("AsignaEmpresa", (object)pDataIN);
         }
 
         public static void Main(string[] args)
