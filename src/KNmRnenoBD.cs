@@ -575,13 +575,14 @@ namespace KNmRnenoBD
         }
 
         /// <summary>
-        /// Replaces the channel without closing the previous one. The endpoint values are kept so
-        /// InicializaServer can rebuild the same connection.
+        /// Releases the previous channel, as Dispose does, and replaces it. The endpoint values are
+        /// kept so InicializaServer can rebuild the same connection.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            Dispose();
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
 
