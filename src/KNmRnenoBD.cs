@@ -75,8 +75,8 @@ namespace KNmRnenoBD
         /// type name is prepended to it.
         /// </summary>
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             try
@@ -564,7 +564,7 @@ namespace KNmRnenoBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin itself turns communication and timeout failures into a return of 0, so
             // a failed reconnect here does not throw. The retried call that follows then fails on
             // its own.
@@ -580,8 +580,8 @@ namespace KNmRnenoBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             Dispose();
             com = new ServiceWrapper<IAppServerService>(valueA, valueB).Channel;
         }
