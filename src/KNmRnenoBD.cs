@@ -466,8 +466,7 @@ namespace KNmRnenoBD
             try
             {
                 object[] rs_data_in = (object[])pDataIN;
-                int rint = com.GenerarRMT(rs_data_in);
-                return rint;
+                return com.GenerarRMT(rs_data_in);
             }
             catch (FaultException e1)
             {
